@@ -1,6 +1,8 @@
 using System;
+using System.Configuration.Install;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using CERunCheck;
 using Xunit;
 
@@ -21,6 +23,12 @@ public class CheckCERunningTests : IDisposable
     private static void RunMain(params string[] args)
     {
         typeof(CheckCEIsRunning).Assembly.EntryPoint.Invoke(null, new object[] { args });
+    }
+
+    // Raised by reflection, as the uninstall host raises it.
+    private static void RaiseBeforeUninstall(CheckCEIsRunning installer)
+    {
+        typeof(Installer).GetMethod("OnBeforeUninstall", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(installer, new object[] { null });
     }
 
     public void Dispose()
@@ -52,5 +60,17 @@ public class CheckCERunningTests : IDisposable
     {
         Assert.Empty(Process.GetProcessesByName("CESecure"));
         RunMain("/no/such/folder");
+        RaiseBeforeUninstall(new CheckCEIsRunning());
+    }
+
+    [Fact]
+    public void InstallerShutsStandInDownBeforeUninstall()
+    {
+        StartStandIn();
+        CheckCEIsRunning installer = new CheckCEIsRunning();
+        installer.Context = new InstallContext();
+        installer.Context.Parameters["assemblypath"] = Path.Combine(dir, "CERunCheck.exe").Replace('/', '\\');
+        RaiseBeforeUninstall(installer);
+        Assert.True(standIn.WaitForExit(10000));
     }
 }
