@@ -66,6 +66,8 @@ namespace CERunCheck
                 System.Diagnostics.Process proc;
                 proc = System.Diagnostics.Process.Start(procInfo);
                 proc.WaitForExit(10000);
+                // Frees the started process's handle, which the installer host would keep open.
+                proc.Dispose();
             }
             // Runs after the shutdown attempt, so CESecure is asked to stop before the base
             // uninstall steps run.
